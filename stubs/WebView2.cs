@@ -36,8 +36,8 @@ namespace Microsoft.Web.WebView2.Core {
             NavigationStarting?.Invoke(this, starting);
             if (starting.Cancel) return;
             var completed = new CoreWebView2NavigationCompletedEventArgs();
-            try {
-                view.Text = await new WebClient().DownloadStringTaskAsync(uri);
+            using (var client = new WebClient()) try {
+                view.Text = await client.DownloadStringTaskAsync(uri);
                 completed.IsSuccess = true;
             } catch (WebException) { }
             NavigationCompleted?.Invoke(this, completed);
